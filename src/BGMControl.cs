@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class BGMControl : MonoBehaviour
+{
+    public enum Tracks
+    {
+        Title,
+        Lobby,
+        Battle,
+        Boss
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class UILobby : MonoBehaviour
+{
+    public static UILobby main;
+
+    void Awake()
+    {
+        main = this;
+    }
+}
