@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.IO.Compression;
 using UnityEngine;
@@ -6,10 +5,11 @@ using Xunit;
 
 public class AssetTest : GameTest
 {
-    string mirror = Directory.CreateTempSubdirectory().FullName;
+    string mirror;
 
     public AssetTest()
     {
+        mirror = Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "mirror")).FullName;
         DataManager.assetBundleLoaded.Clear();
         DataManager.assetResourceType = DataManager.AssetResourceTypes.OnlineBundle;
         DataManager.assetBundleLoad_MirrorIndex = 1;
