@@ -1320,13 +1320,13 @@ public class DataManager : MonoBehaviour
         {
             StreamReader streamReader = new StreamReader(saveDir, System.Text.Encoding.UTF8);
             string saveData = streamReader.ReadToEnd();
+            streamReader.Close();
             // Decryption is skipped when ClientManager.main is null, so the file is then read as
             // plain JSON.
             if (localDataEncryption && ClientManager.main != null)
             {
                 saveData = Encryption.Decrypt(saveData, ClientManager.main.localkey);
             }
-            streamReader.Close();
             dataAccount = JsonUtility.FromJson<DataStateAccount>(saveData);
 
             for (int i = 0; i < dataAccount.dataCharacters.Count; i++)
@@ -1373,11 +1373,11 @@ public class DataManager : MonoBehaviour
         {
             StreamReader streamReader = new StreamReader(saveDir, System.Text.Encoding.UTF8);
             string saveData = streamReader.ReadToEnd();
+            streamReader.Close();
             if (localDataEncryption && ClientManager.main != null)
             {
                 saveData = Encryption.Decrypt(saveData, ClientManager.main.localkey);
             }
-            streamReader.Close();
             return saveData;
         }
         // A missing file gives an empty string, not null.
@@ -1621,12 +1621,12 @@ public class DataManager : MonoBehaviour
         {
             StreamReader streamReader = new StreamReader(saveDir, System.Text.Encoding.UTF8);
             string saveData = streamReader.ReadToEnd();
+            streamReader.Close();
             // As with the guest save, decryption depends on ClientManager.main being present.
             if (localDataEncryption && ClientManager.main != null)
             {
                 saveData = Encryption.Decrypt(saveData, ClientManager.main.localkey);
             }
-            streamReader.Close();
             Config.userConfig = JsonUtility.FromJson<Config.UserConfig>(saveData);
         }
         else
@@ -1716,6 +1716,8 @@ public class DataManager : MonoBehaviour
                     // waits for it just the same.
                     if (!assetBundleStreamingList.ContainsKey(assetBundleList[i]))
                     {
+                        // A bundle that failed before is tried again in place of its null entry.
+                        assetBundleLoaded.Remove(assetBundleList[i]);
                         if (assetResourceType == AssetResourceTypes.OnlineBundle)
                         {
                             StartCoroutine(assetBundleStreamingAndCache(getAssetBundleLoad_OnlinePath(), assetBundleList[i]));
@@ -1776,6 +1778,8 @@ public class DataManager : MonoBehaviour
             if (www.error != null)
             {
                 ClientManager.main.logs.Add("Error Download Asset Bundle from Local Storage (" + bundleName + "): " + www.error);
+                // A failed bundle is recorded as null, so the preload waiting for it ends.
+                assetBundleLoaded.Add(bundleName, null);
                 yield return new WaitForSeconds(0.25f);
                 assetBundleStreamingList.Remove(bundleName);
             }
@@ -1796,6 +1800,8 @@ public class DataManager : MonoBehaviour
             if (www.error != null)
             {
                 ClientManager.main.logs.Add("Error Download Asset Bundle (" + bundleName + "): " + www.error);
+                // A failed bundle is recorded as null, so the preload waiting for it ends.
+                assetBundleLoaded.Add(bundleName, null);
                 yield return new WaitForSeconds(0.25f);
                 assetBundleStreamingList.Remove(bundleName);
             }
@@ -1817,7 +1823,7 @@ public class DataManager : MonoBehaviour
         object result = null;
         if (assetResourceType != AssetResourceTypes.Assets)
         {
-            if (assetBundleLoaded.ContainsKey(bundleName))
+            if (assetBundleLoaded.ContainsKey(bundleName) && assetBundleLoaded[bundleName] != null)
             {
                 if (string.IsNullOrEmpty(bundleAssetName))
                 {

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.IO;
 using System.IO.Compression;
 using UnityEngine;
@@ -69,13 +70,34 @@ public class AssetTest : GameTest
     }
 
     [Fact]
-    public void FailedDownloadIsLoggedAndNotLoaded()
+    public void FailedBundleIsLoggedEndsThePreloadAndIsTriedAgain()
     {
-        dataManager.StartCoroutine(dataManager.assetBundleStreamingAndCache(dataManager.getAssetBundleLoad_OnlinePath(), "asb_missing.unity3d"));
+        string[] names = new[] { "asb_missing.unity3d" };
+        IEnumerator preload = dataManager.assetBundlePreloading(names);
+        dataManager.StartCoroutine(preload);
         RunFrames();
         Assert.StartsWith("Error Download Asset Bundle (asb_missing.unity3d): ", Assert.Single(ClientManager.main.logs));
         Assert.Empty(DataManager.assetBundleStreamingList);
-        Assert.False(DataManager.assetBundleLoaded.ContainsKey("asb_missing.unity3d"));
+        Assert.False(preload.MoveNext());
+        Assert.Null(DataManager.assetLoad<string>("asb_missing.unity3d", null, null));
+
+        // A broken copy in the save folder fails the same way.
+        string copy = Path.Combine(Application.persistentDataPath, "asb_missing.unity3d");
+        File.WriteAllText(copy, "not a bundle");
+        preload = dataManager.assetBundlePreloading(names);
+        dataManager.StartCoroutine(preload);
+        RunFrames();
+        Assert.StartsWith("Error Download Asset Bundle from Local Storage (asb_missing.unity3d): ", ClientManager.main.logs[1]);
+        Assert.False(preload.MoveNext());
+
+        File.Delete(copy);
+        using (ZipArchive zip = ZipFile.Open(copy, ZipArchiveMode.Create))
+        {
+            zip.CreateEntry("main.txt");
+        }
+        dataManager.StartCoroutine(dataManager.assetBundlePreloading(names));
+        RunFrames();
+        Assert.Equal(string.Empty, DataManager.assetLoad<string>("asb_missing.unity3d", null, null));
     }
 
     [Fact]
