@@ -10,7 +10,7 @@ public class DataManager : MonoBehaviour
 
     public static DataManager main;
     public static DataStateAccount dataAccount = new DataStateAccount();
-    static bool dataAccountPreloadItemDataBase_Initizlied = false;
+    static bool dataAccountPreloadItemDataBase_Initialized = false;
     static float staminaUpdateInterval = 60;
     static float staminaUpdateLastTime = 0;
 
@@ -39,7 +39,7 @@ public class DataManager : MonoBehaviour
     /// </summary>
     public static void dataAccountPreloadItemDataBase()
     {
-        if (!dataAccountPreloadItemDataBase_Initizlied)
+        if (!dataAccountPreloadItemDataBase_Initialized)
         {
             for (int i = 0; i < dataAccount.dataItemEquipment.Count; i++)
             {
@@ -49,7 +49,7 @@ public class DataManager : MonoBehaviour
             {
                 DataBase.AccessData<DataBaseItemUsable>(dataAccount.dataItemUsable[i].id);
             }
-            dataAccountPreloadItemDataBase_Initizlied = true;
+            dataAccountPreloadItemDataBase_Initialized = true;
         }
     }
 
@@ -764,7 +764,7 @@ public class DataManager : MonoBehaviour
             }
         }
 
-        List<DataStateCharacter> gestListRandomSet = new List<DataStateCharacter>();
+        List<DataStateCharacter> guestListRandomSet = new List<DataStateCharacter>();
         int totalSlot = 10;
 
         shuffledList = MathX.ShuffleIndex(unitID_Friend.Count);
@@ -776,7 +776,7 @@ public class DataManager : MonoBehaviour
             if (!repeatDetect.Contains(unitID_Friend[searchIndex].markID))
             {
                 repeatDetect.Add(unitID_Friend[searchIndex].markID);
-                gestListRandomSet.Add(unitID_Friend[searchIndex]);
+                guestListRandomSet.Add(unitID_Friend[searchIndex]);
                 registeredSlot++;
             }
             if (registeredSlot >= maxSlot)
@@ -795,7 +795,7 @@ public class DataManager : MonoBehaviour
             if (!repeatDetect.Contains(unitID_StrangerAvatar[searchIndex].markID))
             {
                 repeatDetect.Add(unitID_StrangerAvatar[searchIndex].markID);
-                gestListRandomSet.Add(unitID_StrangerAvatar[searchIndex]);
+                guestListRandomSet.Add(unitID_StrangerAvatar[searchIndex]);
                 registeredSlot++;
             }
             if (registeredSlot >= maxSlot)
@@ -819,7 +819,7 @@ public class DataManager : MonoBehaviour
                 if (!repeatDetect.Contains(unitID_StrangerNonAvatar[searchIndex].markID))
                 {
                     repeatDetect.Add(unitID_StrangerNonAvatar[searchIndex].markID);
-                    gestListRandomSet.Add(unitID_StrangerNonAvatar[searchIndex]);
+                    guestListRandomSet.Add(unitID_StrangerNonAvatar[searchIndex]);
                     registeredSlot++;
                 }
                 if (registeredSlot >= maxSlot)
@@ -827,12 +827,12 @@ public class DataManager : MonoBehaviour
                     break;
                 }
             }
-            if (gestListRandomSet.Count < 10)
+            if (guestListRandomSet.Count < 10)
             {
-                int listCompleteQuota = 10 - gestListRandomSet.Count;
+                int listCompleteQuota = 10 - guestListRandomSet.Count;
                 for (int i = 0; i < listCompleteQuota; i++)
                 {
-                    gestListRandomSet.Add(null);
+                    guestListRandomSet.Add(null);
                 }
             }
         }
@@ -844,7 +844,7 @@ public class DataManager : MonoBehaviour
         for (int i = 0; i < 10; i++)
         {
             searchIndex = shuffledList[i];
-            finalRandomSet.Add(gestListRandomSet[searchIndex]);
+            finalRandomSet.Add(guestListRandomSet[searchIndex]);
         }
         guestList.AddRange(finalRandomSet);
 

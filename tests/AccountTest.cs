@@ -20,7 +20,7 @@ public class AccountTest : GameTest
     [Fact]
     public void OwnedItemsAreReadOnceAndMissesAreKept()
     {
-        typeof(DataManager).GetField("dataAccountPreloadItemDataBase_Initizlied", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        typeof(DataManager).GetField("dataAccountPreloadItemDataBase_Initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         string equipment = WriteData("DataBaseItemEquipment/777001", "{\"statusHP\": 5}");
         string usable = WriteData("DataBaseItemUsable/777002", "{\"stack\": 3}");
         DataManager.dataAccount.dataItemEquipment.Add(new DataStateItemEquipment() { uid = 900, id = 777001 });
