@@ -1246,10 +1246,10 @@ public class DataManager : MonoBehaviour
     public int recentLogin()
     {
         // Without the file the login type defaults to 1, the same default RecentLoginData uses.
-        string saveDir = Application.persistentDataPath + "/RecentLogin.bbm";
-        if (File.Exists(saveDir))
+        string savePath = Application.persistentDataPath + "/RecentLogin.bbm";
+        if (File.Exists(savePath))
         {
-            StreamReader streamReader = new StreamReader(saveDir, System.Text.Encoding.UTF8);
+            StreamReader streamReader = new StreamReader(savePath, System.Text.Encoding.UTF8);
             string saveData = streamReader.ReadToEnd();
             streamReader.Close();
             if (localDataEncryption)
@@ -1266,10 +1266,10 @@ public class DataManager : MonoBehaviour
     }
     public void setRecentLogin(int type)
     {
-        string saveDir = Application.persistentDataPath + "/RecentLogin.bbm";
-        if (File.Exists(saveDir))
+        string savePath = Application.persistentDataPath + "/RecentLogin.bbm";
+        if (File.Exists(savePath))
         {
-            StreamReader streamReader = new StreamReader(saveDir, System.Text.Encoding.UTF8);
+            StreamReader streamReader = new StreamReader(savePath, System.Text.Encoding.UTF8);
             string saveData = streamReader.ReadToEnd();
             streamReader.Close();
             if (localDataEncryption)
@@ -1278,7 +1278,7 @@ public class DataManager : MonoBehaviour
             }
             RecentLoginData recent = JsonUtility.FromJson<RecentLoginData>(saveData);
             recent.loginType = type;
-            StreamWriter streamWriter = new StreamWriter(saveDir, false, System.Text.Encoding.UTF8);
+            StreamWriter streamWriter = new StreamWriter(savePath, false, System.Text.Encoding.UTF8);
             if (localDataEncryption)
             {
                 streamWriter.Write(Encryption.Encrypt(JsonUtility.ToJson(recent), ClientManager.main.localkey));
@@ -1293,7 +1293,7 @@ public class DataManager : MonoBehaviour
         {
             RecentLoginData recent = new RecentLoginData();
             recent.loginType = type;
-            StreamWriter streamWriter = new StreamWriter(saveDir, false, System.Text.Encoding.UTF8);
+            StreamWriter streamWriter = new StreamWriter(savePath, false, System.Text.Encoding.UTF8);
             if (localDataEncryption)
             {
                 streamWriter.Write(Encryption.Encrypt(JsonUtility.ToJson(recent), ClientManager.main.localkey));
@@ -1314,11 +1314,11 @@ public class DataManager : MonoBehaviour
     #region GuestPlayDataControl
     public static void LoadGuestData()
     {
-        string saveDir = Application.persistentDataPath + "/GuestSave.bbm";
+        string savePath = Application.persistentDataPath + "/GuestSave.bbm";
 
-        if (File.Exists(saveDir))
+        if (File.Exists(savePath))
         {
-            StreamReader streamReader = new StreamReader(saveDir, System.Text.Encoding.UTF8);
+            StreamReader streamReader = new StreamReader(savePath, System.Text.Encoding.UTF8);
             string saveData = streamReader.ReadToEnd();
             streamReader.Close();
             // Decryption is skipped when ClientManager.main is null, so the file is then read as
@@ -1344,7 +1344,7 @@ public class DataManager : MonoBehaviour
         else
         {
             // With no save file, a new guest account is created and written to this same path.
-            dataAccount = CreateGuestData(saveDir);
+            dataAccount = CreateGuestData(savePath);
         }
 
         if (UIInitialize.main != null)
@@ -1354,8 +1354,8 @@ public class DataManager : MonoBehaviour
     }
     public static void SaveGuestData()
     {
-        string saveDir = Application.persistentDataPath + "/GuestSave.bbm";
-        StreamWriter streamWriter = new StreamWriter(saveDir, false, System.Text.Encoding.UTF8);
+        string savePath = Application.persistentDataPath + "/GuestSave.bbm";
+        StreamWriter streamWriter = new StreamWriter(savePath, false, System.Text.Encoding.UTF8);
         string saveData = JsonUtility.ToJson(dataAccount);
         // Without ClientManager.main the guest data is written unencrypted.
         if (localDataEncryption && ClientManager.main != null)
@@ -1367,11 +1367,11 @@ public class DataManager : MonoBehaviour
     }
     public static string GetGuestDataJSON()
     {
-        string saveDir = Application.persistentDataPath + "/GuestSave.bbm";
+        string savePath = Application.persistentDataPath + "/GuestSave.bbm";
 
-        if (File.Exists(saveDir))
+        if (File.Exists(savePath))
         {
-            StreamReader streamReader = new StreamReader(saveDir, System.Text.Encoding.UTF8);
+            StreamReader streamReader = new StreamReader(savePath, System.Text.Encoding.UTF8);
             string saveData = streamReader.ReadToEnd();
             streamReader.Close();
             if (localDataEncryption && ClientManager.main != null)
@@ -1599,15 +1599,15 @@ public class DataManager : MonoBehaviour
     }
     public static bool CheckGuestDataAvailable()
     {
-        string saveDir = Application.persistentDataPath + "/GuestSave.bbm";
-        return File.Exists(saveDir);
+        string savePath = Application.persistentDataPath + "/GuestSave.bbm";
+        return File.Exists(savePath);
     }
     public static void DeleteGuestData()
     {
-        string saveDir = Application.persistentDataPath + "/GuestSave.bbm";
-        if (File.Exists(saveDir))
+        string savePath = Application.persistentDataPath + "/GuestSave.bbm";
+        if (File.Exists(savePath))
         {
-            File.Delete(saveDir);
+            File.Delete(savePath);
             Debug.Log("Delete Guest Data!");
         }
     }
@@ -1616,10 +1616,10 @@ public class DataManager : MonoBehaviour
     #region Config
     public static void configLoad()
     {
-        string saveDir = Application.persistentDataPath + "/Config.bbm";
-        if (File.Exists(saveDir))
+        string savePath = Application.persistentDataPath + "/Config.bbm";
+        if (File.Exists(savePath))
         {
-            StreamReader streamReader = new StreamReader(saveDir, System.Text.Encoding.UTF8);
+            StreamReader streamReader = new StreamReader(savePath, System.Text.Encoding.UTF8);
             string saveData = streamReader.ReadToEnd();
             streamReader.Close();
             // As with the guest save, decryption depends on ClientManager.main being present.
@@ -1631,7 +1631,7 @@ public class DataManager : MonoBehaviour
         }
         else
         {
-            Config.userConfig = configCreate(saveDir);
+            Config.userConfig = configCreate(savePath);
         }
     }
     public static Config.UserConfig configCreate(string savePath)
@@ -1652,8 +1652,8 @@ public class DataManager : MonoBehaviour
     }
     public static void configSave()
     {
-        string saveDir = Application.persistentDataPath + "/Config.bbm";
-        StreamWriter streamWriter = new StreamWriter(saveDir, false, System.Text.Encoding.UTF8);
+        string savePath = Application.persistentDataPath + "/Config.bbm";
+        StreamWriter streamWriter = new StreamWriter(savePath, false, System.Text.Encoding.UTF8);
         string saveData = JsonUtility.ToJson(Config.userConfig);
         if (localDataEncryption && ClientManager.main != null)
         {
