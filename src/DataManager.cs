@@ -1433,15 +1433,15 @@ public class DataManager : MonoBehaviour
                     // All Skill
                     int[] tempActive = DataBaseCharacter.getSkillActiveList(character.classType);
                     int[] tempPassive = DataBaseCharacter.getSkillPassiveList(character.classType);
-                    int[] tempPassiveMerg = DataBaseCharacter.getMercenarySkillPassiveList();
-                    List<int> tempMergList = new List<int>();
-                    tempMergList.AddRange(tempActive);
-                    tempMergList.AddRange(tempPassive);
-                    tempMergList.AddRange(tempPassiveMerg);
-                    for (int j = 0; j < tempMergList.Count; j++)
+                    int[] tempPassiveMerc = DataBaseCharacter.getMercenarySkillPassiveList();
+                    List<int> tempMergeList = new List<int>();
+                    tempMergeList.AddRange(tempActive);
+                    tempMergeList.AddRange(tempPassive);
+                    tempMergeList.AddRange(tempPassiveMerc);
+                    for (int j = 0; j < tempMergeList.Count; j++)
                     {
                         DataStateSkill skill = new DataStateSkill();
-                        skill.id = tempMergList[j];
+                        skill.id = tempMergeList[j];
                         skill.lv = UnityEngine.Random.Range(1, 11);
                         character.dataSkill.Add(skill);
                     }
@@ -1452,7 +1452,7 @@ public class DataManager : MonoBehaviour
                     character.skillPassiveSet[1] = tempPassive[1];
                     character.skillPassiveSet[2] = tempPassive[2];
                     character.mercSkillActiveSet = tempActive[0];
-                    character.mercSkillPassiveSet = tempPassiveMerg[0];
+                    character.mercSkillPassiveSet = tempPassiveMerc[0];
                     character.itemSet = 6;
                     character.dataBattle = new DataStateBattle();
                 }
@@ -2396,7 +2396,7 @@ public class DataManager : MonoBehaviour
             // The level band rises every ten accounts. For i = 23 the band starts at 2*10+1 = 21,
             // and Random.Range with an int upper bound that is exclusive picks a level from 21 to
             // 30.
-            int staminaLvRange = Mathf.FloorToInt(i * 0.1f) * 10 + 1;
+            int lvBandStart = Mathf.FloorToInt(i * 0.1f) * 10 + 1;
             for (int j = 0; j < 3; j++)
             {
                 DataStateCharacter character = new DataStateCharacter();
@@ -2416,7 +2416,7 @@ public class DataManager : MonoBehaviour
                 {
                     character.Name = accBatchCha2[i];
                 }
-                character.lv = UnityEngine.Random.Range(staminaLvRange, staminaLvRange + 10);
+                character.lv = UnityEngine.Random.Range(lvBandStart, lvBandStart + 10);
                 character.storyProgress = UnityEngine.Random.Range(101, 141);
 
                 DataStateItemEquipment tempEquip = new DataStateItemEquipment();
@@ -2482,15 +2482,15 @@ public class DataManager : MonoBehaviour
                 // All Skill
                 int[] tempActive = DataBaseCharacter.getSkillActiveList(character.classType);
                 int[] tempPassive = DataBaseCharacter.getSkillPassiveList(character.classType);
-                int[] tempPassiveMerg = DataBaseCharacter.getMercenarySkillPassiveList();
-                List<int> tempMergList = new List<int>();
-                tempMergList.AddRange(tempActive);
-                tempMergList.AddRange(tempPassive);
-                tempMergList.AddRange(tempPassiveMerg);
-                for (int k = 0; k < tempMergList.Count; k++)
+                int[] tempPassiveMerc = DataBaseCharacter.getMercenarySkillPassiveList();
+                List<int> tempMergeList = new List<int>();
+                tempMergeList.AddRange(tempActive);
+                tempMergeList.AddRange(tempPassive);
+                tempMergeList.AddRange(tempPassiveMerc);
+                for (int k = 0; k < tempMergeList.Count; k++)
                 {
                     DataStateSkill skill = new DataStateSkill();
-                    skill.id = tempMergList[k];
+                    skill.id = tempMergeList[k];
                     skill.lv = UnityEngine.Random.Range(1, 11);
                     character.dataSkill.Add(skill);
                 }
@@ -2501,7 +2501,7 @@ public class DataManager : MonoBehaviour
                 character.skillPassiveSet[1] = tempPassive[1];
                 character.skillPassiveSet[2] = tempPassive[UnityEngine.Random.Range(2, tempPassive.Length)];
                 character.mercSkillActiveSet = tempActive[UnityEngine.Random.Range(0, tempActive.Length)];
-                character.mercSkillPassiveSet = tempPassiveMerg[UnityEngine.Random.Range(0, tempPassiveMerg.Length)];
+                character.mercSkillPassiveSet = tempPassiveMerc[UnityEngine.Random.Range(0, tempPassiveMerc.Length)];
                 character.itemSet = 1;
                 character.dataBattle = new DataStateBattle();
                 account.dataCharacters.Add(character);
@@ -2609,7 +2609,7 @@ public class DataManager : MonoBehaviour
     /// </summary>
     public static bool CheckMergInventory(List<DataStateItemUsable> srcUse, List<DataStateItemEquipment> srcEquip, List<DataStateItemUsable> addUse, List<DataStateItemEquipment> addEquip, int emptySlot)
     {
-        int availableSlot = 0;
+        int requiredSlot = 0;
         #region Use
         if (addUse != null && addUse.Count > 0)
         {
@@ -2659,12 +2659,12 @@ public class DataManager : MonoBehaviour
                     if (maxStack >= available)
                     {
                         available = 0;
-                        availableSlot++;
+                        requiredSlot++;
                     }
                     else
                     {
                         available -= maxStack;
-                        availableSlot++;
+                        requiredSlot++;
                     }
                 }
             }
@@ -2673,10 +2673,10 @@ public class DataManager : MonoBehaviour
         #region Equip
         if (addEquip != null && addEquip.Count > 0)
         {
-            availableSlot += addEquip.Count;
+            requiredSlot += addEquip.Count;
         }
         #endregion
-        return (availableSlot <= emptySlot);
+        return (requiredSlot <= emptySlot);
     }
     /// <summary>
     /// Changes srcUse and srcEquip in place, following the same fill order as CheckMergInventory.
