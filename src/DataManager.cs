@@ -274,7 +274,7 @@ public class DataManager : MonoBehaviour
                     overdriveGauge -= 1;
                     // A partial gauge use removes one gauge's share of points, floored. For
                     // example, 1000 / 3 = 333.33 gives 333, and the result is clamped at 0.
-                    overdrivePointCurrent -= Mathf.FloorToInt((float)overdrivePointMax / (float)overdriveGaugeMax);
+                    overdrivePointCurrent -= Mathf.FloorToInt((float)overdrivePointMax / overdriveGaugeMax);
                     if (overdrivePointCurrent < 0)
                     {
                         overdrivePointCurrent = 0;
@@ -1460,7 +1460,7 @@ public class DataManager : MonoBehaviour
             }
 
             temp.dataItemUsable = new List<DataStateItemUsable>();
-            DataStateItemUsable tempItem = new DataStateItemUsable();
+            DataStateItemUsable tempItem;
             int[] idList = new int[] { 6, 8, 14, 16, 18, 20, 30, 31, 32, 33 };
             for (int i = 0; i < idList.Length; i++)
             {
@@ -2419,7 +2419,7 @@ public class DataManager : MonoBehaviour
                 character.lv = UnityEngine.Random.Range(lvBandStart, lvBandStart + 10);
                 character.storyProgress = UnityEngine.Random.Range(101, 141);
 
-                DataStateItemEquipment tempEquip = new DataStateItemEquipment();
+                DataStateItemEquipment tempEquip;
                 int[] tempWpn = new int[] { -1, -1, -1 };
                 // The int overload of Random.Range excludes the upper bound, so this picks ids
                 // from 420500 to 420524.
@@ -2613,31 +2613,29 @@ public class DataManager : MonoBehaviour
         #region Use
         if (addUse != null && addUse.Count > 0)
         {
-            List<DataStateItemUsable> tempAdd = addUse;
             // Quantities of the same id are summed first, so split entries of one item fill stacks
             // as one amount. For example, two entries of id 6 with quan 3 and 4 are handled as 7.
             Dictionary<int, int> tempAccessed = new Dictionary<int, int>();
-            List<DataStateItemUsable> tempAvailableStack = srcUse;
-            for (int i = 0; i < tempAdd.Count; i++)
+            for (int i = 0; i < addUse.Count; i++)
             {
-                if (!tempAccessed.ContainsKey(tempAdd[i].id))
+                if (!tempAccessed.ContainsKey(addUse[i].id))
                 {
-                    tempAccessed.Add(tempAdd[i].id, tempAdd[i].quan);
+                    tempAccessed.Add(addUse[i].id, addUse[i].quan);
                 }
                 else
                 {
-                    tempAccessed[tempAdd[i].id] += tempAdd[i].quan;
+                    tempAccessed[addUse[i].id] += addUse[i].quan;
                 }
             }
             foreach (KeyValuePair<int, int> kvp in tempAccessed)
             {
                 int available = kvp.Value;
                 int maxStack = DataBase.AccessData<DataBaseItemUsable>(kvp.Key).stack;
-                for (int i = 0; i < tempAvailableStack.Count; i++)
+                for (int i = 0; i < srcUse.Count; i++)
                 {
-                    if (tempAvailableStack[i].id == kvp.Key && tempAvailableStack[i].quan < maxStack)
+                    if (srcUse[i].id == kvp.Key && srcUse[i].quan < maxStack)
                     {
-                        int outStanding = maxStack - tempAvailableStack[i].quan;
+                        int outStanding = maxStack - srcUse[i].quan;
                         if (outStanding >= available)
                         {
                             available = 0;
@@ -2687,39 +2685,37 @@ public class DataManager : MonoBehaviour
         #region Use
         if (addUse != null && addUse.Count > 0)
         {
-            List<DataStateItemUsable> tempAdd = addUse;
             Dictionary<int, int> tempAccessed = new Dictionary<int, int>();
-            List<DataStateItemUsable> tempAvailableStack = srcUse;
-            for (int i = 0; i < tempAdd.Count; i++)
+            for (int i = 0; i < addUse.Count; i++)
             {
-                if (!tempAccessed.ContainsKey(tempAdd[i].id))
+                if (!tempAccessed.ContainsKey(addUse[i].id))
                 {
-                    tempAccessed.Add(tempAdd[i].id, tempAdd[i].quan);
+                    tempAccessed.Add(addUse[i].id, addUse[i].quan);
                 }
                 else
                 {
-                    tempAccessed[tempAdd[i].id] += tempAdd[i].quan;
+                    tempAccessed[addUse[i].id] += addUse[i].quan;
                 }
             }
             foreach (KeyValuePair<int, int> kvp in tempAccessed)
             {
                 int available = kvp.Value;
                 int maxStack = DataBase.AccessData<DataBaseItemUsable>(kvp.Key).stack;
-                for (int i = 0; i < tempAvailableStack.Count; i++)
+                for (int i = 0; i < srcUse.Count; i++)
                 {
-                    if (tempAvailableStack[i].id == kvp.Key && tempAvailableStack[i].quan < maxStack)
+                    if (srcUse[i].id == kvp.Key && srcUse[i].quan < maxStack)
                     {
-                        int outStanding = maxStack - tempAvailableStack[i].quan;
+                        int outStanding = maxStack - srcUse[i].quan;
                         if (outStanding >= available)
                         {
                             // Tops up partly filled stacks of the same id before any new stack is
                             // created.
-                            tempAvailableStack[i].quan += available;
+                            srcUse[i].quan += available;
                             available = 0;
                         }
                         else
                         {
-                            tempAvailableStack[i].quan += outStanding;
+                            srcUse[i].quan += outStanding;
                             available -= outStanding;
                         }
                     }
@@ -2735,7 +2731,7 @@ public class DataManager : MonoBehaviour
                         DataStateItemUsable newItem = new DataStateItemUsable();
                         newItem.id = kvp.Key;
                         newItem.quan = available;
-                        tempAvailableStack.Add(newItem);
+                        srcUse.Add(newItem);
                         available = 0;
                     }
                     else
@@ -2743,7 +2739,7 @@ public class DataManager : MonoBehaviour
                         DataStateItemUsable newItem = new DataStateItemUsable();
                         newItem.id = kvp.Key;
                         newItem.quan = maxStack;
-                        tempAvailableStack.Add(newItem);
+                        srcUse.Add(newItem);
                         available -= maxStack;
                     }
                 }
