@@ -1188,7 +1188,7 @@ public class DataManager : MonoBehaviour
 
     #region Quest
     public static int questUnlockCost = 1;
-    #region cs
+    #region questCompleteNotice
     [Serializable]
     public class QuestCompleteNotice
     {
@@ -2615,19 +2615,19 @@ public class DataManager : MonoBehaviour
         {
             // Quantities of the same id are summed first, so split entries of one item fill stacks
             // as one amount. For example, two entries of id 6 with quan 3 and 4 are handled as 7.
-            Dictionary<int, int> tempAccessed = new Dictionary<int, int>();
+            Dictionary<int, int> addQuantity = new Dictionary<int, int>();
             for (int i = 0; i < addUse.Count; i++)
             {
-                if (!tempAccessed.ContainsKey(addUse[i].id))
+                if (!addQuantity.ContainsKey(addUse[i].id))
                 {
-                    tempAccessed.Add(addUse[i].id, addUse[i].quan);
+                    addQuantity.Add(addUse[i].id, addUse[i].quan);
                 }
                 else
                 {
-                    tempAccessed[addUse[i].id] += addUse[i].quan;
+                    addQuantity[addUse[i].id] += addUse[i].quan;
                 }
             }
-            foreach (KeyValuePair<int, int> kvp in tempAccessed)
+            foreach (KeyValuePair<int, int> kvp in addQuantity)
             {
                 int available = kvp.Value;
                 int maxStack = DataBase.AccessData<DataBaseItemUsable>(kvp.Key).stack;
@@ -2685,19 +2685,19 @@ public class DataManager : MonoBehaviour
         #region Use
         if (addUse != null && addUse.Count > 0)
         {
-            Dictionary<int, int> tempAccessed = new Dictionary<int, int>();
+            Dictionary<int, int> addQuantity = new Dictionary<int, int>();
             for (int i = 0; i < addUse.Count; i++)
             {
-                if (!tempAccessed.ContainsKey(addUse[i].id))
+                if (!addQuantity.ContainsKey(addUse[i].id))
                 {
-                    tempAccessed.Add(addUse[i].id, addUse[i].quan);
+                    addQuantity.Add(addUse[i].id, addUse[i].quan);
                 }
                 else
                 {
-                    tempAccessed[addUse[i].id] += addUse[i].quan;
+                    addQuantity[addUse[i].id] += addUse[i].quan;
                 }
             }
-            foreach (KeyValuePair<int, int> kvp in tempAccessed)
+            foreach (KeyValuePair<int, int> kvp in addQuantity)
             {
                 int available = kvp.Value;
                 int maxStack = DataBase.AccessData<DataBaseItemUsable>(kvp.Key).stack;
